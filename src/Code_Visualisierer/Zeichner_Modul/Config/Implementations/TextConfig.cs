@@ -1,0 +1,16 @@
+using System.Windows.Media;
+using Code_Visualisierer.Zeichner_Modul.Config.Interfaces;
+
+namespace Code_Visualisierer.Zeichner_Modul.Config.Implementations
+{
+    public class TextConfig : ITextConfig
+    {
+        public double InputLabelFontSize { get; set; } = 16;
+        public double OutputLabelFontSize { get; set; } = 16;
+        public Brush TextFontColor { get; set; } = Brushes.Black;
+        /// <summary>
+        /// The limit is a character count, unlike the font sizes, which are doubles.
+        /// </summary>
+        public int MaxLabelLength { get; set; } = 19;
+    }
+}
