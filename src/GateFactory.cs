@@ -1,5 +1,6 @@
 using LogicParser.Models;
 using LogicParser.Models.Interfaces;
+using Code_Visualisierer;
 
 /// <summary>
 /// Erzeugt das passende Gatter für einen Operator-Knoten.

@@ -3,6 +3,7 @@ using LogicParser.Models;
 using LogicParser.Models.Interfaces;
 using System.Windows.Controls;
 using Code_Visualisierer.Helpers;
+using Code_Visualisierer;
 using Code_Visualisierer.Simulation;
 
 /// <summary>

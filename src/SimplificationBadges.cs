@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Code_Visualisierer;
 using Code_Visualisierer.Simulation;
 using LogicParser.Models;
 using LogicParser.Nodes;

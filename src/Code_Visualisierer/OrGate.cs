@@ -3,7 +3,6 @@ using LogicParser.Models;
 using LogicParser.Models.Interfaces;
 using LogicZeichner.Config;
 using System.Windows;
-using Node = LogicParser.Models.Interfaces.ILogicNode;
 
 namespace Code_Visualisierer
 {

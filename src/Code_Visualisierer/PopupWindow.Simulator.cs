@@ -336,7 +336,7 @@ namespace Code_Visualisierer
             try
             {
                 // The search runs off the UI thread; everything after the await is back on it.
-                var start = await Task.Run(() => model.FindHighStart(token: cancel.Token), cancel.Token);
+                var start = await Task.Run(() => model.FindHighStart(null, cancel.Token), cancel.Token);
                 // A result from a cancelled or superseded search is dropped, so a later session is
                 // never overwritten with inputs found for an earlier one.
                 if (cancel.IsCancellationRequested || generation != _simulatorGeneration ||
@@ -345,11 +345,11 @@ namespace Code_Visualisierer
                 _simulatorBinding.Refresh();
                 RefreshSimulatorValues(false);
                 ThemeManager.Bind(SimulatorStatus, TextBlock.ForegroundProperty,
-                    start.Outcome == SimulatorSearchOutcome.High ? "High" : "Warning");
-                // High reports ready, and SearchLimit means the search stopped before finding a
+                    start.Outcome == SimulatorSearchOutcome.Satisfiable ? "High" : "Warning");
+                // Satisfiable reports ready, and SearchLimit means the search stopped before finding a
                 // start. Otherwise the status lists the outputs that can never be high by name, or
                 // names the fallback output of the conflict (empty when there is none).
-                SimulatorStatus.Text = start.Outcome == SimulatorSearchOutcome.High ? SimText("Ready") :
+                SimulatorStatus.Text = start.Outcome == SimulatorSearchOutcome.Satisfiable ? SimText("Ready") :
                     start.Outcome == SimulatorSearchOutcome.SearchLimit ? SimText("Limit") :
                     start.ImpossibleOutputs.Count > 0
                         ? string.Format(SimText("Impossible"), string.Join(", ",

@@ -52,7 +52,7 @@ namespace Code_Visualisierer.Controllers
             DataTable causeAndEffectTable = dataSet.Tables[sheetName]
                 ?? throw new InvalidOperationException($"Worksheet '{sheetName}' not found.");
 
-            List<string> headerNames = dataExtractor.FindRelevantHeaders(causeAndEffectTable);
+            HeaderInfo headerNames = dataExtractor.FindRelevantHeaders(causeAndEffectTable);
             List<DataModel> dataModels = dataExtractor.ExtractData(causeAndEffectTable, headerNames);
 
             StringBuilder booleanExpressions = new StringBuilder();

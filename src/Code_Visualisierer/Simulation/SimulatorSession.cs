@@ -11,7 +11,7 @@ public sealed class SimulatorSession
 {
     private readonly Dictionary<SimulatorInput, bool> _values;
 
-    public SimulatorSession(IEnumerable<string> expressions, bool sharedInputs)
+    public SimulatorSession(IEnumerable<string> expressions, bool sharedInputs = true)
     {
         SharedInputs = sharedInputs;
         Expressions = expressions.ToArray();
@@ -48,13 +48,13 @@ public sealed class SimulatorSession
         foreach (var key in _values.Keys.ToArray()) _values[key] = start.Values[key];
         PreviousValues = null;
     }
-    public bool Evaluate(LogicNodeBase node, int circuit, IReadOnlyDictionary<SimulatorInput, bool>? values = null) => EvaluateCached(node, circuit, values ?? _values, new());
+    public bool Evaluate(LogicNodeBase node, int circuit = 0, IReadOnlyDictionary<SimulatorInput, bool>? values = null) => EvaluateCached(node, circuit, values ?? _values, new());
     /// <summary>
     /// The cache is keyed by node instance and is created fresh for each Evaluate. Results for
     /// different value sets therefore never mix.
     /// </summary>
     internal bool EvaluateCached(LogicNodeBase node, int circuit, IReadOnlyDictionary<SimulatorInput, bool> values, Dictionary<LogicNodeBase, bool> cache) { if (cache.TryGetValue(node, out var hit)) return hit; if (node is BooleanConstantNode constant) return constant.Value; if (node is IOperandNode operand) return values[Key(circuit, operand.VariableName)]; var children = node.Children.Select(child => EvaluateCached(child, circuit, values, cache)).ToArray(); bool result = ((IOperatorNode)node).OperationName switch { "AND" => children.All(value => value), "OR" => children.Any(value => value), "NAND" => !children.All(value => value), "NOR" => !children.Any(value => value), "NOT" => !children.Single(), _ => throw new ArgumentException("Unsupported simulator operator.") }; cache.Add(node, result); return result; }
-    public SimulatorStart FindHighStart(int? target, CancellationToken cancellation = default, int maxSteps = 250000, int maxMilliseconds = 1500)
+    public SimulatorStart FindHighStart(int? target = null, CancellationToken cancellation = default, int maxSteps = 250000, int maxMilliseconds = 1500)
     {
         var baseline = new Dictionary<SimulatorInput, bool>(_values);
         var circuits = target is null ? Circuits.ToArray() : Circuits.Where(c => c.Index == target.Value).ToArray();
@@ -163,11 +163,3 @@ internal sealed class SimulatorSat
     }
 }
 internal sealed class SimulatorBudgetException : Exception { }
-internal static class SimulatorPalette
-{
-    internal static System.Windows.Media.Brush High => ThemeManager.Brush("High");
-    internal static System.Windows.Media.Brush Low => ThemeManager.Brush("Low");
-    internal static System.Windows.Media.Brush HighFill => ThemeManager.Brush("HighFill");
-    internal static System.Windows.Media.Brush LowFill => ThemeManager.Brush("LowFill");
-    internal static void State(System.Windows.Controls.Primitives.ToggleButton button, bool value) { button.IsChecked = value; button.Background = value ? HighFill : LowFill; button.Foreground = value ? High : Low; button.BorderBrush = value ? High : Low; }
-}

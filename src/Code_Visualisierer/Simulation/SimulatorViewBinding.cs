@@ -249,7 +249,7 @@ internal sealed class SimulatorViewBinding
                     // Switches and labels go only on horizontal wires at least 22 long, which
                     // leaves room for the 20-wide switch.
                     if (Math.Abs(wire.Y1 - wire.Y2) < 0.01 && Math.Abs(wire.X2 - wire.X1) >= 22 &&
-                        trace.Kind == SimulatorVisualKind.InputWire && Switchable(trace.Node))
+                        trace.Kind == SimulatorVisualKind.Input && Switchable(trace.Node))
                     {
                         var input = new ToggleButton { Style = _style, Width = 20, Height = 20,
                             Padding = new Thickness(0), FontSize = 10, ToolTip = ((IOperandNode)trace.Node).VariableName };

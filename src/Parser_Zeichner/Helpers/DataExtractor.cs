@@ -1,6 +1,5 @@
 using System.Data;
 using System.Linq;
-using Code_Visualisierer.Zeichner_Modul;
 using Parser_Zeichner.Logging;
 using Parser_Zeichner.Models;
 

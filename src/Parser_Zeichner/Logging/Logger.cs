@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Parser_Zeichner.Logging
 {
     public sealed class Logger

@@ -1,4 +1,5 @@
 using System.Data;
+using System.IO;
 using ExcelDataReader;
 using Parser_Zeichner.Helpers;
 using Parser_Zeichner.Logging;

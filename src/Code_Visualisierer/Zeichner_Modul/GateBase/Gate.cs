@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using LogicZeichner.Config;
 using LogicParser.Models.Interfaces;
-using LogicZeichner.VisualElements;
 using System.Windows.Shapes;
 
 namespace Code_Visualisierer.Zeichner_Modul.GateBase
