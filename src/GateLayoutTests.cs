@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using NUnit.Framework;
+using Code_Visualisierer;
 using LogicParser.Models;
 using LogicParser.ParserTeil;
 using LogicZeichner.Config;

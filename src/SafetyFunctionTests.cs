@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
+using NUnit.Framework;
 using Code_Visualisierer;
 using Code_Visualisierer.Controllers;
 using Code_Visualisierer.Simulation;

@@ -93,13 +93,13 @@ public class SimulatorLogicTests
         var model = new SimulatorSession(new[] { "Q := A AND NOT B" });
         // The expression is satisfiable with A high and B low, so a zero limit must report
         // SearchLimit, never Unsatisfiable.
-        Assert.That(model.FindHighStart(maximumStates: 0).Outcome, Is.EqualTo(SimulatorSearchOutcome.SearchLimit));
-        Assert.That(model.FindHighStart(maximumDepth: 0).Outcome, Is.EqualTo(SimulatorSearchOutcome.SearchLimit));
+        Assert.That(model.FindHighStart(maxSteps: 0).Outcome, Is.EqualTo(SimulatorSearchOutcome.SearchLimit));
+        Assert.That(model.FindHighStart(maxMilliseconds: 0).Outcome, Is.EqualTo(SimulatorSearchOutcome.SearchLimit));
         using var cancel = new CancellationTokenSource();
         cancel.Cancel();
         // The token is cancelled before the call, so the search must throw instead of returning a
         // result.
-        Assert.Throws<OperationCanceledException>(() => model.FindHighStart(cancellationToken: cancel.Token));
+        Assert.Throws<OperationCanceledException>(() => model.FindHighStart(cancellation: cancel.Token));
     }
 
     [Test]

@@ -230,10 +230,10 @@ public class B4PriorityReferenceTests
     private static Dictionary<string, LogicNodeBase> Build(List<DataModel> rows, bool includeB0, bool modePriority)
     {
         StringBuilder program = new();
-        // logicLinkPriority is always the opposite of modePriority, so exactly one priority source
+        // usePriorityNumber is always the opposite of modePriority, so exactly one priority source
         // is active.
         new BooleanExpressionBuilder().BuildBooleanExpressions(
-            rows, includeB0, program, modePriority, logicLinkPriority: !modePriority);
+            rows, includeB0, program, modePriority, usePriorityNumber: !modePriority);
         // The builder writes one "output = expression" per line. ToDictionary throws if an output
         // name repeats.
         return program.ToString()

@@ -124,7 +124,7 @@ public class Parser
     /// Only the first two non-empty ":=" segments are used. In "Q := A := B" the expression is "A"
     /// and the rest is ignored.
     /// </summary>
-    public (string outputName, LogicNodeBase root) Parse(string expression)
+    public (string OutputVar, LogicNodeBase Root) Parse(string expression)
     {
 
         if (string.IsNullOrWhiteSpace(expression))
