@@ -3,7 +3,7 @@ using System.Windows.Media;
 namespace Code_Visualisierer.Zeichner_Modul.Config.Interfaces
 {
     /// <summary>
-    /// Read-only to consumers; LineConfig leaves several of these values at 0 by default.
+    /// Read-only to consumers; LineConfig gives every value a working default.
     /// </summary>
     public interface ILineConfig
     {
