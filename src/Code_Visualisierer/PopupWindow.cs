@@ -316,9 +316,9 @@ namespace Code_Visualisierer
 
         public void SetLegendItems(List<LegendItem> legendItems)
         {
-            // Distinct, because multiple logic symbols with the same meaning
-            // (e.g. different XOR gates) should only be listed once
-            var distinct = legendItems.Distinct().ToList();
+            // LabelDrawer adds an item on every shortened draw, so a label drawn twice is listed
+            // once, by its (ShortLabel, FullLabel) pair.
+            var distinct = legendItems.DistinctBy(item => (item.ShortLabel, item.FullLabel)).ToList();
             LegendListView.ItemsSource = distinct;
         }
 
