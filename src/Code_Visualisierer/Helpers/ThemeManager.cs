@@ -74,7 +74,7 @@ internal static class ThemeManager
             ["Border"] = Colour("#9EB5CA"),
             ["Brand"] = Colour("#044A95"),
             ["Diagram"] = Brushes.White,
-            ["Wire"] = Brushes.Black,
+            ["Wire"] = Brushes.DarkSlateGray,
             ["GateFill"] = Brushes.LightSteelBlue,
             ["GateStroke"] = Brushes.Black,
             ["Negation"] = Brushes.DarkSlateGray,
