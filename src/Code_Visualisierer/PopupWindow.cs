@@ -28,6 +28,7 @@ namespace Code_Visualisierer
         {
             InitializeComponent();
             ThemeManager.Attach(this, RefreshTheme);
+            ThemeManager.Bind(LegendListView, Control.ForegroundProperty, "Text");
             UpdateAlignmentButton();
             UpdateSimplificationButton();
             // Escape is marked handled only when a selection was actually cleared; otherwise it
