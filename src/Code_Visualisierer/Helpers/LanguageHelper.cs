@@ -20,6 +20,7 @@ namespace Code_Visualisierer.Helpers
         public static void ApplyLanguageFromRegistry(string defaultLang = "de")
         {
             string langCode = defaultLang;
+            bool fromRegistry = false;
 
             try
             {
@@ -44,6 +45,7 @@ namespace Code_Visualisierer.Helpers
                         if (HasTranslation(extractedLang))
                         {
                             langCode = extractedLang;
+                            fromRegistry = true;
                         }
                     }
                 }
@@ -54,7 +56,7 @@ namespace Code_Visualisierer.Helpers
             }
 
             // Falls Registry nichts sinnvolles liefert, benutze Systemsprache, falls verfügbar
-            if (langCode == defaultLang)
+            if (!fromRegistry)
             {
                 string currentCulture = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower();
                 if (HasTranslation(currentCulture))
