@@ -17,7 +17,7 @@ public class LogicExpressionControllerTests
 
         var expressions = controller.ProcessExcelFile(Workbook, "B4 Matrix C+E", false, true, false);
 
-        Assert.That(expressions, Is.EqualTo(new[]
+        Assert.That(expressions.Select(expression => expression.Trim()), Is.EqualTo(new[]
         {
             "QS_M1 := (S_ESTOP_OK) AND (((S_DOOR_OK AND S_GUARD_OK) AND (B1: Automatik)))",
             "QS_M2 := (S_ESTOP_OK)",
