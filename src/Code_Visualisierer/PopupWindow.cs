@@ -54,6 +54,16 @@ namespace Code_Visualisierer
                 var initialSize = CalculateInitialSize(workArea, chrome);
                 Width = initialSize.Width;
                 Height = initialSize.Height;
+                // WindowStartupLocation centred the window for its XAML size before this handler,
+                // so it is centred again for the new size: on its owner, or on the work area when
+                // there is none or the owner is not in its normal state.
+                if (WindowStartupLocation == WindowStartupLocation.Manual) return;
+                var owner = Owner is { WindowState: WindowState.Normal } ownerWindow
+                    ? new Rect(ownerWindow.Left, ownerWindow.Top, ownerWindow.ActualWidth, ownerWindow.ActualHeight)
+                    : SystemParameters.WorkArea;
+                var place = DiagramWindowSizing.Place(SystemParameters.WorkArea, owner, initialSize);
+                Left = place.X;
+                Top = place.Y;
             };
             ZoomSlider.ValueChanged += ZoomSlider_ValueChanged;
             ZoomInButton.Click += ZoomInButton_Click;
