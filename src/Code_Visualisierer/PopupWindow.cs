@@ -108,8 +108,13 @@ namespace Code_Visualisierer
                                                          - ToolbarPanel.Margin.Left - ToolbarPanel.Margin.Right));
                 ToolbarPanel.Measure(new System.Windows.Size(Math.Max(1, size.Width - chrome.Width),
                     double.PositiveInfinity));
+                // The legend row below the diagram takes height like the toolbar; even an empty
+                // legend shows its column headers.
+                LegendListView.Measure(new System.Windows.Size(Math.Max(1, size.Width - chrome.Width),
+                    double.PositiveInfinity));
+                var barsHeight = ToolbarPanel.DesiredSize.Height + LegendListView.DesiredSize.Height;
                 var viewportWidth = Math.Max(1, size.Width - chrome.Width);
-                var viewportHeight = size.Height - chrome.Height - ToolbarPanel.DesiredSize.Height;
+                var viewportHeight = size.Height - chrome.Height - barsHeight;
                 // A horizontal scrollbar takes height and a vertical scrollbar takes
                 // width. WPF can infer this in the opposite order while the scroll bar
                 // becomes visible; an initial size must therefore be deterministic.
@@ -123,7 +128,7 @@ namespace Code_Visualisierer
                 contentSize = new System.Windows.Size(diagramWidth + 16,
                     DiagramViewport.Height + 16);
                 size = DiagramWindowSizing.Calculate(workArea, contentSize, chrome,
-                    ToolbarPanel.DesiredSize.Height, SystemParameters.VerticalScrollBarWidth,
+                    barsHeight, SystemParameters.VerticalScrollBarWidth,
                     SystemParameters.HorizontalScrollBarHeight);
             }
 

@@ -39,6 +39,34 @@ public class PopupWindowHelpersTests
     }
 
     [Test]
+    public void ASmallDiagramOpensWithoutScrollBarsCentredInsideTheWorkArea()
+    {
+        var popup = new PopupWindow
+        {
+            WindowStartupLocation = WindowStartupLocation.CenterScreen, ShowActivated = false, ShowInTaskbar = false
+        };
+        try
+        {
+            new GateController().DrawLogicExpressions(popup.DiagramCanvas, new[] { "Q := (A OR B) AND C" });
+            popup.SetLegendItems(LabelDrawer.LabelLegend);
+            popup.Show();
+            ThemeTests.Settle(popup);
+
+            // The legend row is counted in the first size, so the diagram needs no scroll bar.
+            Assert.That(popup.DiagramScrollViewer.ComputedVerticalScrollBarVisibility, Is.EqualTo(Visibility.Collapsed));
+            Assert.That(popup.DiagramScrollViewer.ComputedHorizontalScrollBarVisibility, Is.EqualTo(Visibility.Collapsed));
+            // Centred for the size it was given, not for the XAML size.
+            var area = SystemParameters.WorkArea;
+            Assert.That(popup.Left - area.Left, Is.EqualTo(area.Right - popup.Left - popup.Width).Within(1));
+            Assert.That(popup.Top - area.Top, Is.EqualTo(area.Bottom - popup.Top - popup.Height).Within(1));
+        }
+        finally
+        {
+            popup.Close();
+        }
+    }
+
+    [Test]
     public void CalculateCapsOversizedContentToTheWorkAreaAndMakesRoomForTheScrollBar()
     {
         var size = DiagramWindowSizing.Calculate(new Size(1000, 800), new Size(3000, 300), new Size(16, 39), 40, 17, 17);
@@ -46,5 +74,9 @@ public class PopupWindowHelpersTests
         // Too wide: the width is capped to the work area, and the height takes the horizontal bar.
         Assert.That(size.Width, Is.EqualTo(1000));
         Assert.That(size.Height, Is.EqualTo(300 + 17 + 40 + 39));
+
+        // A window too large to stand centred on its owner near the corner is pushed back inside.
+        Assert.That(DiagramWindowSizing.Place(new Rect(0, 0, 1920, 1040), new Rect(1000, 500, 900, 600), new Size(1600, 900)),
+            Is.EqualTo(new Point(320, 140)));
     }
 }
