@@ -302,6 +302,8 @@ namespace Code_Visualisierer
             {
                 var sliderDirection = e.Delta > 0 ? 0.1 : -0.1;
                 ZoomSlider.Value += sliderDirection;
+                // Handled, so the scroll viewer does not scroll the view as well.
+                e.Handled = true;
             }
         }
 
