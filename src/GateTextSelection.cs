@@ -76,7 +76,10 @@ public sealed class GateTextSelection
     {
         TextPointer? pointer = text.GetPositionFromPoint(args.GetPosition(text), false);
         if (pointer is null) return;
-        int index = new TextRange(text.ContentStart, pointer).Text.Length;
+        // On a character's trailing half the pointer stands after it and faces backward, so the
+        // clicked character is the one before it.
+        int index = new TextRange(text.ContentStart, pointer).Text.Length
+            - (pointer.LogicalDirection == LogicalDirection.Backward ? 1 : 0);
         // The innermost gate is the one whose range around the character is the shortest.
         Entry? innermost = _entries
             .Where(entry => entry.Text == text)
