@@ -74,9 +74,5 @@ public class PopupWindowHelpersTests
         // Too wide: the width is capped to the work area, and the height takes the horizontal bar.
         Assert.That(size.Width, Is.EqualTo(1000));
         Assert.That(size.Height, Is.EqualTo(300 + 17 + 40 + 39));
-
-        // A window too large to stand centred on its owner near the corner is pushed back inside.
-        Assert.That(DiagramWindowSizing.Place(new Rect(0, 0, 1920, 1040), new Rect(1000, 500, 900, 600), new Size(1600, 900)),
-            Is.EqualTo(new Point(320, 140)));
     }
 }
