@@ -56,14 +56,14 @@ namespace Code_Visualisierer
                 Height = initialSize.Height;
                 // WindowStartupLocation centred the window for its XAML size before this handler,
                 // so it is centred again for the new size: on its owner, or on the work area when
-                // there is none or the owner is not in its normal state.
+                // there is none or the owner is not in its normal state. The top-left edge is kept
+                // inside the work area first.
                 if (WindowStartupLocation == WindowStartupLocation.Manual) return;
-                var owner = Owner is { WindowState: WindowState.Normal } ownerWindow
-                    ? new Rect(ownerWindow.Left, ownerWindow.Top, ownerWindow.ActualWidth, ownerWindow.ActualHeight)
-                    : SystemParameters.WorkArea;
-                var place = DiagramWindowSizing.Place(SystemParameters.WorkArea, owner, initialSize);
-                Left = place.X;
-                Top = place.Y;
+                var area = SystemParameters.WorkArea;
+                var around = Owner is { WindowState: WindowState.Normal } owner
+                    ? new Rect(owner.Left, owner.Top, owner.ActualWidth, owner.ActualHeight) : area;
+                Left = Math.Max(area.Left, Math.Min(around.Left + (around.Width - Width) / 2, area.Right - Width));
+                Top = Math.Max(area.Top, Math.Min(around.Top + (around.Height - Height) / 2, area.Bottom - Height));
             };
             ZoomSlider.ValueChanged += ZoomSlider_ValueChanged;
             ZoomInButton.Click += ZoomInButton_Click;
