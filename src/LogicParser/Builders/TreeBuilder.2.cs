@@ -20,7 +20,7 @@ namespace LogicParser.Builders
 
             var lastNode = nodes[0];
 
-            if (operators.TrueForAll(op => op == operators[0]))
+            if (operators.Count > 0 && operators.TrueForAll(op => op == operators[0]))
             {
                 var newNode = OperatorNodeFactory.CreateOperatorNode(idCounter++, operators[0]);
                 foreach (var node in nodes)

@@ -18,7 +18,7 @@ public static class TreeBuilder
         var root = nodes[0];
 
         // If all operators are the same, combine them in one node
-        if (operators.TrueForAll(o => o == operators[0]))
+        if (operators.Count > 0 && operators.TrueForAll(o => o == operators[0]))
         {
             var operatorNode = OperatorNodeFactory.CreateOperatorNode(idCounter++, operators[0]);
             foreach (var node in nodes)

@@ -23,8 +23,7 @@ namespace LogicParser.Nodes
         public override LogicNodeBase Negate()
         {
             // Id++ gives the new NotNode the operand's current id and moves the operand's own id
-            // up by one. It does not touch the parser's idCounter, so these ids can collide with
-            // ids assigned later.
+            // up by one. It does not touch the parser's idCounter; the parser skips that id.
             var sideNode = new NotNode(Id++);
             sideNode.AddChild(this);
             return sideNode;

@@ -187,12 +187,14 @@ namespace LogicParser.ParserTeil
             // Reaching the end here means an operator had no right operand, as in "A AND".
             ParserHelper.SkipWhitespace(input, ref index);
             if (index >= input.Length)
-                throw new Exception($"Unexpected end of input at position {index}, expected an operand or operator after {input[index - 1]}.");
+                throw new Exception($"Unexpected end of input at position {index}, expected an operand or operator after {input[Math.Max(0, index - 1)..index]}.");
 
-            // A non-NOT operator is not rewound, so "A AND OR B" passes it by and reads the next
-            // operand; only NOT is handled at factor level.
+            // Only NOT is handled at factor level. Any other operator word has no operand before
+            // it, so "AND A" is rejected; a lone "AND" still ends in the end-of-input error.
             if (ParserHelper.MatchOperator(input, ref index, out var token) && token.Equals(ParserSymboles.NOT))
                 return ParseNotFactor(input, ref index);
+            if (token != null && !string.IsNullOrWhiteSpace(input[index..]))
+                throw new Exception($"Unexpected operator '{token}' at position {index - token.Length}, expected an operand.");
 
             return ParsePrimary(input, ref index);
         }
@@ -212,8 +214,12 @@ namespace LogicParser.ParserTeil
             // Recursion through ParseFactor allows stacked negation: "NOT NOT A" negates twice.
             var operand = ParseFactor(input, ref index);
             // Negate may return a different node (OperandNode wraps itself in a NotNode, NotNode
-            // unwraps its child) or the same node with its operator flipped.
-            return operand.Negate();
+            // unwraps its child) or the same node with its operator flipped. A new NotNode takes the
+            // operand's id and moves the operand to the next id, which is skipped here.
+            var negated = operand.Negate();
+            if (negated is NotNode)
+                idCounter++;
+            return negated;
         }
 
         /// <summary>
@@ -267,7 +273,7 @@ namespace LogicParser.ParserTeil
             }
             catch (Exception ex)
             {
-                throw new Exception($"Error parsing identifier at position {index} after {input[index - 1]}: {ex.Message}");
+                throw new Exception($"Error parsing identifier at position {index} after {input[Math.Max(0, index - 1)..index]}: {ex.Message}", ex);
             }
         }
     }

@@ -280,7 +280,7 @@ public class Parser
 
         if (index >= input.Length)
         {
-            throw new Exception($"Unexpected end of input at position {index}, expected an operand or operator after {input[index-1]}.");
+            throw new Exception($"Unexpected end of input at position {index}, expected an operand or operator after {input[Math.Max(0, index - 1)..index]}.");
         }
 
         if (ParserHelper.MatchOperator(input, ref index, out var op) && op.Equals("NOT"))
@@ -288,6 +288,13 @@ public class Parser
             var negated = ParseNotFactor(input, ref index);
             Capture(negated, input, start, index);
             return negated;
+        }
+
+        // Any other operator word has no operand before it, so "AND A" is rejected rather than read
+        // as "A". A lone "AND" still ends in the end-of-input error below.
+        if (op != null && !string.IsNullOrWhiteSpace(input[index..]))
+        {
+            throw new Exception($"Unexpected operator '{op}' at position {index - op.Length}, expected an operand.");
         }
 
         var primary = ParsePrimary(input, ref index);
@@ -306,7 +313,15 @@ public class Parser
 
         // Negate may return a different node. An operand is wrapped in a NotNode, a NotNode gives
         // back its child, and AND and OR flip in place.
-        return ParseFactor(input, ref index).Negate();
+        var negated = ParseFactor(input, ref index).Negate();
+        // Negating an operand wraps it in a NotNode that takes the operand's id, and the operand
+        // moves to the next id; that id is skipped so no later node shares it.
+        if (negated is NotNode)
+        {
+            idCounter++;
+        }
+
+        return negated;
     }
 
     private LogicNodeBase ParsePrimary(string input, ref int index)
@@ -348,7 +363,7 @@ public class Parser
         }
         catch (Exception ex)
         {
-            throw new Exception($"Error parsing identifier at position {index} after {input[index - 1]}: {ex.Message}");
+            throw new Exception($"Error parsing identifier at position {index} after {input[Math.Max(0, index - 1)..index]}: {ex.Message}", ex);
         }
     }
     

@@ -101,5 +101,17 @@ namespace LogicParser.Tests
             Assert.AreEqual("A", leftOperand.VariableName, "Left operand name does not match");
             Assert.AreEqual("B", rightOperand.VariableName, "Right operand name does not match");
         }
+
+        [Test]
+        public void BuildTree_OneNodeWithoutOperators_ReturnsThatNode()
+        {
+            var lone = new OperandNode(1, "A");
+            var idCounter = 2;
+
+            var root = Builders.TreeBuilder.BuildTree([lone], [], ref idCounter);
+
+            Assert.AreSame(lone, root);
+            Assert.AreEqual(2, idCounter);
+        }
     }
 }

@@ -69,5 +69,14 @@ namespace LogicParser.Tests
                 Assert.AreEqual("A", operand.VariableName, "Operand name should be 'A'.");
             }
         }
+
+        [Test]
+        public void Parse_NegatedOperandFollowedByOperand_GivesEveryNodeItsOwnId()
+        {
+            var (_, root) = _parser.Parse("OUTPUT := NOT A AND B");
+
+            var ids = new[] { root.Id, root.Children[0].Id, root.Children[0].Children[0].Id, root.Children[1].Id };
+            Assert.AreEqual(4, ids.Distinct().Count(), "Ids: " + string.Join(", ", ids));
+        }
     }
 }
