@@ -95,8 +95,8 @@ namespace Parser_Zeichner.Services
                 : operatingModeExpressions.FirstOrDefault();
 
             // The outer parentheses keep the OR alternatives together when this result is later
-            // joined with " AND ".
-            if (priority == 2 && !string.IsNullOrEmpty(combinedExpression))
+            // joined with " AND ", at priority 2 and at any other OR-joined level.
+            if (priority != 1 && !string.IsNullOrEmpty(combinedExpression))
             {
                 combinedExpression = $"({combinedExpression})";
             }

@@ -140,8 +140,9 @@ namespace Parser_Zeichner.Services
                 : operatingModeExpressions.FirstOrDefault();
 
             // Together with the per-mode wrapping below, priority 2 gets double parentheses:
-            // "(((A) AND (B1)) OR ((C) AND (B2)))".
-            if (priority == 2 && !string.IsNullOrEmpty(combinedExpression))
+            // "(((A) AND (B1)) OR ((C) AND (B2)))". Any other OR-joined level is wrapped too, so
+            // the AND between levels cannot split it.
+            if (priority != 1 && !string.IsNullOrEmpty(combinedExpression))
             {
                 combinedExpression = "(" + combinedExpression + ")";
             }
