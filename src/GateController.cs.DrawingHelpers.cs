@@ -155,8 +155,9 @@ public partial class GateController
 
         double canvasWidth = maximumRight + TextDiagramSpacing;
         double canvasHeight = bottom + ContentPadding;
-        // The result also counts as changed when only the canvas size differs.
-        changed |= Math.Abs(canvas.Width - canvasWidth) > 0.01 || Math.Abs(canvas.Height - canvasHeight) > 0.01;
+        // The result also counts as changed when only the canvas size differs, or was never set
+        // (NaN).
+        changed |= !(Math.Abs(canvas.Width - canvasWidth) <= 0.01) || !(Math.Abs(canvas.Height - canvasHeight) <= 0.01);
         canvas.Width = canvasWidth;
         canvas.Height = canvasHeight;
         return changed;
