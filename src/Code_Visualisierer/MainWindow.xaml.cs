@@ -34,9 +34,9 @@ namespace Code_Visualisierer
         }
 
         /// <summary>
-        /// Command-line start. Expects at least two arguments: args[0] is the workbook that gets
-        /// processed and args[1] is only the text shown in the path box. The upload button is
-        /// hidden so that the given path cannot be replaced.
+        /// Command-line start. args[0] is the workbook that gets processed and args[1], if given, is
+        /// only the text shown in the path box; without it the box shows args[0]. The upload
+        /// button is hidden so that the given path cannot be replaced.
         /// </summary>
         public MainWindow(string[] args)
         {
@@ -51,7 +51,7 @@ namespace Code_Visualisierer
             if (args.Length > 0)
             {
                 filePath = args[0];
-                ProjectPathTextBox.Text = args[1];
+                ProjectPathTextBox.Text = args.Length > 1 ? args[1] : args[0];
                 OpenProjectBtn.Visibility = Visibility.Hidden;
             }
         }

@@ -25,10 +25,11 @@ namespace Code_Visualisierer.Helpers
                 Child = canvasToMeasure
             };
 
-            // Step 2: Wrap the Viewbox in a collapsed Grid (so it's part of the visual tree)
+            // Step 2: Wrap the Viewbox in a hidden Grid (so it's part of the visual tree); hidden,
+            // unlike collapsed, is still measured and arranged
             var measurerGrid = new Grid
             {
-                Visibility = Visibility.Collapsed
+                Visibility = Visibility.Hidden
             };
             // The canvas gets a new logical parent here, so it must not already sit in another
             // panel or the add throws.
@@ -38,7 +39,7 @@ namespace Code_Visualisierer.Helpers
             if (parentVisualTree is Panel panel)
             {
                 // Measuring needs a live visual tree; the helper grid stays attached to the panel
-                // after measuring.
+                // until the size is read.
                 panel.Children.Add(measurerGrid);
             }
             else
@@ -52,6 +53,11 @@ namespace Code_Visualisierer.Helpers
                 viewbox.UpdateLayout();
                 double actualWidth = canvasToMeasure.ActualWidth;
                 double actualHeight = canvasToMeasure.ActualHeight;
+
+                // The helper grid leaves the panel and hands the canvas back, so repeated calls
+                // leave no elements or handlers behind.
+                panel.Children.Remove(measurerGrid);
+                viewbox.Child = null;
 
                 onMeasured(actualWidth, actualHeight);
             };
