@@ -362,7 +362,7 @@ namespace Code_Visualisierer
             double h = double.IsNaN(DiagramCanvas.ActualHeight) || DiagramCanvas.ActualHeight == 0
                 ? DiagramCanvas.Height : DiagramCanvas.ActualHeight;
 
-            if (w <= 0 || h <= 0)
+            if (!(w > 0 && h > 0)) // also stops a NaN size
             {
                 MessageBox.Show("Canvas-Größe ist 0 – bitte prüfen.");
                 return;

@@ -187,7 +187,7 @@ namespace Code_Visualisierer
                         : DiagramCanvas.ActualHeight;
 
             // A zero or NaN size would make RenderTargetBitmap throw, so stop here.
-            if (cw <= 0 || ch <= 0)
+            if (!(cw > 0 && ch > 0))
             {
                 MessageBox.Show("Canvas-Größe ist 0 – bitte prüfen.");
                 return;
