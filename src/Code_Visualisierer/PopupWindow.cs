@@ -362,7 +362,8 @@ namespace Code_Visualisierer
             double h = double.IsNaN(DiagramCanvas.ActualHeight) || DiagramCanvas.ActualHeight == 0
                 ? DiagramCanvas.Height : DiagramCanvas.ActualHeight;
 
-            if (!(w > 0 && h > 0)) // also stops a NaN size
+            // Written so that a NaN size, which fails every comparison, stops here too.
+            if (!(w > 0 && h > 0))
             {
                 MessageBox.Show("Canvas-Größe ist 0 – bitte prüfen.");
                 return;
