@@ -27,18 +27,18 @@ public static class ParserHelper
         SkipWhitespace(input, ref index);
 
         var start = index;
-        var supportedIds = new string[] { "AND", "OR", "NOT", "NAND", "NOR" };
+        var supportedOperators = new[] { "AND", "OR", "NOT", "NAND", "NOR" };
 
-        foreach(var id in supportedIds)
+        foreach(var op in supportedOperators)
         {
-            var length = id.Length;
+            var length = op.Length;
 
             if (start + length <= input.Length &&
-                input.Substring(start, length).ToUpper() == id &&
+                input.Substring(start, length).ToUpper() == op &&
                 IsOperatorBoundariesValid(input, start, length))
             {
-                index = index + length;
-                matchedOp = id;
+                index += length;
+                matchedOp = op;
                 return true;
             }
         }
@@ -74,7 +74,6 @@ public static class ParserHelper
             throw new Exception($"Variable or identifier expected at position {index}");
         }
 
-        var result = input.Substring(start, index - start).Trim();
-        return result;
+        return input.Substring(start, index - start).Trim();
     }
 }

@@ -44,10 +44,10 @@ namespace LogicParser.Tests
             Assert.AreEqual("A", leftOperand.VariableName, "Left operand of OrNode does not match");
             Assert.AreEqual("B", rightOperand.VariableName, "Right operand of OrNode does not match");
 
-            var operandNode = (NotNode)andNode.Children[1];
-            Assert.IsNotNull(operandNode, "Second child of AndNode is not a NotNode");
-            Assert.AreEqual(1, operandNode.Children.Count, "NotNode does not have  1 child");
-            var operand = (OperandNode)operandNode.Children[0];
+            var notNode = (NotNode)andNode.Children[1];
+            Assert.IsNotNull(notNode, "Second child of AndNode is not a NotNode");
+            Assert.AreEqual(1, notNode.Children.Count, "NotNode does not have  1 child");
+            var operand = (OperandNode)notNode.Children[0];
             Assert.IsNotNull(operand, "Operand of NotNode is null");
             Assert.AreEqual("C", operand.VariableName, "Operand of NotNode does not match");
         }

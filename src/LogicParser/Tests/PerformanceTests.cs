@@ -67,7 +67,7 @@ namespace LogicParser.Tests
             }
             // The output name is mixed case here and is never asserted. At depth 300 the
             // right-hand side is 300 "(" characters, "A", then 300 ")" characters: 601 characters.
-            var expression = $"Output := {deepExpression.ToString()}";
+            var expression = $"Output := {deepExpression}";
 
             try
             {

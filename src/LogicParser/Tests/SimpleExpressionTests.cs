@@ -93,7 +93,7 @@ namespace LogicParser.Tests
             // NOR likewise parses into an OrNode type.
             Assert.IsInstanceOf<OrNode>(RootNode, "RootNode is not a NorNode");
 
-            var result = (OrNode)RootNode;
+            var result = RootNode;
             Assert.AreEqual(2, result.Children.Count, "NorNode does not have exactly 2 children");
 
             OperandNode leftOperand = (OperandNode)result.Children[0];

@@ -29,12 +29,12 @@ namespace LogicParser.Tests
             // A single NOT wraps its operand in a NotNode with exactly one child.
             Assert.IsInstanceOf<NotNode>(RootNode);
 
-            NotNode operand = (NotNode)RootNode;
-            Assert.AreEqual(1, operand.Children.Count);
+            NotNode notNode = (NotNode)RootNode;
+            Assert.AreEqual(1, notNode.Children.Count);
 
-            var operand2 = (OperandNode)operand.Children[0];
-            Assert.IsNotNull(operand2);
-            Assert.AreEqual("A", operand2.VariableName);
+            var operand = (OperandNode)notNode.Children[0];
+            Assert.IsNotNull(operand);
+            Assert.AreEqual("A", operand.VariableName);
         }
 
         /// <summary>
@@ -56,10 +56,10 @@ namespace LogicParser.Tests
             if (isNot)
             {
                 Assert.IsInstanceOf<NotNode>(RootNode, "Expected a NotNode for expression: " + expression);
-                var operand = (NotNode)RootNode;
-                Assert.AreEqual(1, operand.Children.Count, "NotNode should have exactly one child node.");
-                Assert.IsInstanceOf<OperandNode>(operand.Children[0], "Child of NotNode should be an OperandNode.");
-                var operandNode = (OperandNode)operand.Children[0];
+                var notNode = (NotNode)RootNode;
+                Assert.AreEqual(1, notNode.Children.Count, "NotNode should have exactly one child node.");
+                Assert.IsInstanceOf<OperandNode>(notNode.Children[0], "Child of NotNode should be an OperandNode.");
+                var operandNode = (OperandNode)notNode.Children[0];
                 Assert.AreEqual("A", operandNode.VariableName, "Operand name should be 'A'.");
             }
             else
