@@ -1,5 +1,4 @@
 using System.Text;
-using LogicParser.Models;
 using LogicParser.Models.Interfaces;
 using LogicParser.Nodes;
 using LogicParser.ParserTeil;
@@ -65,11 +64,11 @@ namespace CombinedLogicBuilderParser.Tests
             // the tree for the right-hand side.
             Assert.AreEqual("OUTPUT", parsed.Item1);
             Assert.IsInstanceOf<AndNode>(parsed.Item2);
-            var andNode = (LogicNodeBase)parsed.Item2;
+            var andNode = parsed.Item2;
             // A chain of three ANDs parses into one AND node with three children, not nested
             // binary nodes; the parentheses around single names add no nodes, so the children are
             // operands directly.
-            Assert.AreEqual(3, andNode!.Children.Count);
+            Assert.AreEqual(3, andNode.Children.Count);
 
             var childA = (OperandNode)andNode.Children[0];
             var childB = (OperandNode)andNode.Children[1];

@@ -156,8 +156,8 @@ namespace Parser_Zeichner.Helpers
             // The safety column counts only if exactly one header matches one of these spellings
             // exactly (case-sensitive, after trim). With none or several it stays -1, and safety
             // IDs are left empty.
-            var safetyColumnIndex = Enumerable.Range(0, table.Columns.Count).ToArray().Where(i => row[i]?.ToString()?.Trim() is "_SF-Nr" or "_SF-No" or "_SF-No.").ToArray();
-            headerInfo.SafetyFunctionColumnIndex = safetyColumnIndex.Length == 1 ? safetyColumnIndex[0] : -1;
+            var safetyColumns = Enumerable.Range(0, table.Columns.Count).Where(i => row[i]?.ToString()?.Trim() is "_SF-Nr" or "_SF-No" or "_SF-No.").ToArray();
+            headerInfo.SafetyFunctionColumnIndex = safetyColumns.Length == 1 ? safetyColumns[0] : -1;
             for (var col = 0; col < table.Columns.Count; col++)
             {
                 var header = row[col]?.ToString()?.Trim() ?? string.Empty;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Text;
 using Parser_Zeichner.Helpers;
 using Parser_Zeichner.Logging;
@@ -136,7 +135,7 @@ namespace Parser_Zeichner.Services
             // Modes are joined by AND at priority 1, and by OR at any other priority, 0 and
             // negatives included.
             var combinedExpression = operatingModeExpressions.Count > 1
-                ? string.Join(priority == 1 ? " AND " : " OR ", operatingModeExpressions) ?? ""
+                ? string.Join(priority == 1 ? " AND " : " OR ", operatingModeExpressions)
                 : operatingModeExpressions.FirstOrDefault();
 
             // Together with the per-mode wrapping below, priority 2 gets double parentheses:
@@ -164,11 +163,11 @@ namespace Parser_Zeichner.Services
             // The mode label is added unless the mode, with spaces removed, starts with the
             // priority-1 prefix, or when the caller asks for names. "B 0 Auto" counts as priority
             // 1.
-            if (!operatingMode.Replace(" ", "").StartsWith(MatrixCharacteristics.Priority1_OperatingModeName, StringComparison.OrdinalIgnoreCase) | includeOperatingModeName)
+            if (!operatingMode.Replace(" ", "").StartsWith(MatrixCharacteristics.Priority1_OperatingModeName, StringComparison.OrdinalIgnoreCase) || includeOperatingModeName)
             {
                 expressions.Add($"({format?.Mode(dataGroup) ?? operatingMode})");
             }
-            return string.Join(" AND ", expressions) ?? "";
+            return string.Join(" AND ", expressions);
         }
 
         /// <summary>
@@ -183,12 +182,12 @@ namespace Parser_Zeichner.Services
             var operatingModeExpressions = operatingModeGroup.Select(d => $"({format?.Logic(d) ?? d.LogicLink})").ToList();
             // The label depends only on the priority number here, not on the mode name, so a
             // non-B0 mode at priority 1 also goes unlabelled.
-            if (!(priority == 1) | includeOperatingModeName)
+            if (priority != 1 || includeOperatingModeName)
             {
                 operatingModeExpressions.Add($"({format?.Mode(operatingModeGroup) ?? operatingModeGroup.Key})");
             }
 
-            var operatingModeExpression = string.Join(" AND ", operatingModeExpressions) ?? "";
+            var operatingModeExpression = string.Join(" AND ", operatingModeExpressions);
             if (priority == 2)
             {
                 operatingModeExpression = "(" + operatingModeExpression + ")";
