@@ -38,7 +38,7 @@ public partial class GateController
     /// <summary>
     /// Gives the simulator access to the exact parsed expressions that produced the visible diagram.
     /// </summary>
-    internal static System.Collections.Generic.IReadOnlyList<string> SimulationExpressions(Canvas canvas)
+    internal static IReadOnlyList<string> SimulationExpressions(Canvas canvas)
     {
         // Returns a copy, or an empty list if nothing has been drawn on this canvas yet.
         return ((string[])canvas.GetValue(SourceExpressionsProperty) ?? []).ToArray();
