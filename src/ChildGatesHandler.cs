@@ -25,7 +25,7 @@ public class ChildGatesHandler
         LogicDrawer = logicDrawer;
     }
 
-    public void ChildGatesDrawer(LogicNodeBase node, Gate gate, double gateHeight)
+    public void DrawChildGates(LogicNodeBase node, Gate gate, double gateHeight)
     {
         // A layout set beforehand is reused; otherwise it is calculated from this node.
         GateLayout layout = Layout ?? GateLayoutCalculator.Calculate(node, Config);
@@ -44,7 +44,6 @@ public class ChildGatesHandler
             double childYPosition = Y + layout.ChildTopOffsets[i];
             // Child gates are placed ChildXOffset to the left of the parent.
             double childGateX = X - Config.Spacing.ChildXOffset;
-            double childGateCenterX = childGateX + Config.Visual.GateWidth;
             IOperatorNode? childOperatorNode = child as IOperatorNode;
 
             // Kindtypen: (NAND, NOR, OR, AND, NOT, Variable, Konstante)
@@ -52,7 +51,7 @@ public class ChildGatesHandler
 
             double childCenterY = childYPosition + childHeight / 2;
             double parentInputY = inputYPositions[i];
-            double childOutputX = childGateCenterX;
+            double childOutputX = childGateX + Config.Visual.GateWidth;
             // NAND and NOR outputs carry an inversion circle, so their wire starts one circle
             // diameter further right.
             if (childOperatorNode?.OperationName == "NAND" || childOperatorNode?.OperationName == "NOR")

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using LogicZeichner.Config;
 using System.Windows.Media;
 using Code_Visualisierer.Helpers;
-using Shape = System.Windows.Shapes.Shape;
 using System.Windows.Shapes;
 
 /// <summary>
@@ -22,18 +21,15 @@ public class CircleDrawer
     public void Draw(double centerX, double centerY, double offsetX = 0)
     {
         double diameter = Config.Circle.Diameter;
-        Brush strokeColor = Config.Circle.StrokeColor;
-        double strokeThickness = Config.Circle.StrokeThickness;
-        Brush circleFill = Config.Circle.Fill;
 
         // Hit testing is off, so clicks pass through to the elements underneath.
         Ellipse circle = new()
         {
             Width = diameter,
             Height = diameter,
-            Stroke = strokeColor,
-            StrokeThickness = strokeThickness,
-            Fill = circleFill,
+            Stroke = Config.Circle.StrokeColor,
+            StrokeThickness = Config.Circle.StrokeThickness,
+            Fill = Config.Circle.Fill,
             IsHitTestVisible = false // Nur dekorativ
         };
 

@@ -112,8 +112,6 @@ public abstract class Gate
     /// </summary>
     protected internal void Draw()
     {
-        double currentHeight = GateHeight;
-
         // The rectangle goes first so the symbol is drawn on top of it.
         DrawGateRectangle();
 
@@ -123,7 +121,7 @@ public abstract class Gate
             X = X,
             Y = Y,
             Label = GetGateSymbolFromConfig(),
-            Height = currentHeight
+            Height = GateHeight
         };
         // DrawGateSymbol draws its argument, not the Label property.
         gateLabelDrawer.DrawGateSymbol(GetGateSymbolFromConfig());

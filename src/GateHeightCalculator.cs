@@ -9,13 +9,11 @@ public static class GateHeightCalculator
 
         foreach (var child in node.Children)
         {
-            double childHeight = CalculateGateHeight(child, config);
-            sumOfChildHeights += childHeight;
+            sumOfChildHeights += CalculateGateHeight(child, config);
         }
-        double minRequiredHeight = config.Visual.GateMinHeight;
 
         // Leaves have no children, so they get GateMinHeight. With a minimum of 40, two leaves
         // give their parent 80.
-        return Math.Max(sumOfChildHeights, minRequiredHeight);
+        return Math.Max(sumOfChildHeights, config.Visual.GateMinHeight);
     }
 }

@@ -6,11 +6,11 @@ public static class GateInputPreparer
 {
     public static void PrepareGateInputs(LogicNodeBase node, out string[] inputLabels, out bool[] isNegated)
     {
-        int childcount = node.Children.Count;
-        inputLabels = new string[childcount];
-        isNegated = new bool[childcount];
+        int childCount = node.Children.Count;
+        inputLabels = new string[childCount];
+        isNegated = new bool[childCount];
 
-        for (int i = 0; i < childcount; i++)
+        for (int i = 0; i < childCount; i++)
         {
             var child = node.Children[i];
 

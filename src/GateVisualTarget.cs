@@ -4,16 +4,16 @@ using System.Windows.Media;
 using LogicParser.Models;
 
 /// <summary>
-/// Unsichtbarer Zielbereich für die fachliche Compositor-Interaktion im Canvas.
+/// Unsichtbarer Zielbereich über einem Gatter im Canvas, für Auswahl und Tooltip.
 /// </summary>
 public sealed class GateVisualTarget
 {
     /// <summary>
-    /// Fachknoten unter dem unsichtbaren Eintrittsort.
+    /// Der Knoten, für den das Gatter gezeichnet wurde.
     /// </summary>
     public LogicNodeBase Node { get; }
     /// <summary>
-    /// Unsichtbarer Canvas-Bereich mit Compositor-Tags.
+    /// Der unsichtbare Bereich im Canvas; sein Tag ist dieses Objekt.
     /// </summary>
     public Border Visual { get; }
 
@@ -24,7 +24,7 @@ public sealed class GateVisualTarget
     }
 
     /// <summary>
-    /// Legt einen unsichtbaren Zielbereich ohne exakte Fachform an.
+    /// Legt einen unsichtbaren, rechteckigen Zielbereich über dem Gatter an.
     /// </summary>
     public static void Add(
         Canvas canvas,

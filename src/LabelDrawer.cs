@@ -106,10 +106,7 @@ public class LabelDrawer
         // full name.
         if (Label.Length > Config.Text.MaxLabelLength)
         {
-
-            var tip = new ToolTip { Content = Label };
-
-            inputLabelText.ToolTip = tip;
+            inputLabelText.ToolTip = new ToolTip { Content = Label };
         }
 
         // Breite des Textes ermitteln

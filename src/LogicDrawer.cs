@@ -169,7 +169,7 @@ public class LogicDrawer
                     : xCoordinateOutputLine,
                 Y = yCoordinateOutputLine,
                 OutputLabel = gateOutputLabel,
-                Trace = new SimulatorTrace(node, Code_Visualisierer.Simulation.SimulatorVisualKind.Signal)
+                Trace = new SimulatorTrace(node, SimulatorVisualKind.Signal)
             };
 
             outputDrawer.DrawOutput();
@@ -211,7 +211,7 @@ public class LogicDrawer
             Y = Y,
             Layout = layout
         };
-        childGatesHandler.ChildGatesDrawer(
+        childGatesHandler.DrawChildGates(
             node,
             gate,
             gateHeight);

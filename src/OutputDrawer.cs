@@ -61,7 +61,7 @@ public class OutputDrawer
         }.DrawOutputLine();
 
         // Zeichnen des Ausgangslabels am rechten Ende der Linie
-        LabelDrawer lineLabelDrawer = new LabelDrawer(Canvas!, Config)
+        LabelDrawer outputLabelDrawer = new LabelDrawer(Canvas!, Config)
         {
             X = X + Config.Lines.OutputLineLength,
             Y = Y - 10,
@@ -70,9 +70,9 @@ public class OutputDrawer
         // The label gets a new trace of kind OutputLabel for the same node, while the line keeps
         // the Signal trace.
         if (Trace != null)
-            lineLabelDrawer.Trace = new SimulatorTrace(
+            outputLabelDrawer.Trace = new SimulatorTrace(
                 Trace.Node,
                 SimulatorVisualKind.OutputLabel);
-        lineLabelDrawer.DrawOutputLabel();
+        outputLabelDrawer.DrawOutputLabel();
     }
 }

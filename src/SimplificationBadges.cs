@@ -81,7 +81,7 @@ public static class SimplificationBadges
             Canvas.SetLeft(frame, x - 1);
             Canvas.SetTop(frame, y - 1);
             canvas.Children.Add(frame);
-            Code_Visualisierer.Helpers.ThemeManager.Bind(frame, Border.BorderBrushProperty, "BadgeInk");
+            ThemeManager.Bind(frame, Border.BorderBrushProperty, "BadgeInk");
             SimulationDrawing.Attach(frame, new SimulatorTrace(node, SimulatorVisualKind.Decoration));
         }
         var badge = new Border
@@ -101,9 +101,9 @@ public static class SimplificationBadges
             },
             ToolTip = notice
         };
-        Code_Visualisierer.Helpers.ThemeManager.Bind(badge, Border.BackgroundProperty, "BadgeFill");
-        Code_Visualisierer.Helpers.ThemeManager.Bind(badge, Border.BorderBrushProperty, "BadgeInk");
-        Code_Visualisierer.Helpers.ThemeManager.Bind((TextBlock)badge.Child, TextBlock.ForegroundProperty, "BadgeInk");
+        ThemeManager.Bind(badge, Border.BackgroundProperty, "BadgeFill");
+        ThemeManager.Bind(badge, Border.BorderBrushProperty, "BadgeInk");
+        ThemeManager.Bind((TextBlock)badge.Child, TextBlock.ForegroundProperty, "BadgeInk");
         // The badge is measured before it is placed, so its size is known for the alignment below.
         badge.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
         // With a frame, the badge is right-aligned to the gate's right edge; otherwise it starts
