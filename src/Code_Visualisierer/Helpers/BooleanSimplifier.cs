@@ -78,10 +78,10 @@ namespace Code_Visualisierer.Helpers
             while (true)
             {
                 string before = expr.Key;
-                double measure = expr.Weight;
+                int weight = expr.Weight;
                 expr = Reduce(expr);
                 if (expr.Key == before) break;
-                if (expr.Weight >= measure)
+                if (expr.Weight >= weight)
                     throw new InvalidOperationException("A simplification must strictly reduce the expression.");
             }
             int id = 0;

@@ -5,10 +5,10 @@ using LogicParser.Models;
 
 namespace Code_Visualisierer.Simulation;
 
-/// <summary>A method-local ordinal range in generated boolean ST.</summary>
+/// <summary>A character range of one generated ST expression and the safety functions of the rows it came from.</summary>
 internal sealed record SafetyRegion(SourceRange Range, IReadOnlySet<string> Functions);
 
-/// <summary>Dataflow safety spans after DataModel grouping and ST generation, not raw-row rows.</summary>
+/// <summary>The workbook's safety functions and, for each generated ST expression, the ranges that come from their rows.</summary>
 internal sealed class ProjectSafetyContext
 {
     private readonly IReadOnlyDictionary<string, IReadOnlyList<SafetyRegion>> _expressions;
@@ -56,34 +56,34 @@ internal sealed class ProjectSafetyContext
         {
             // The marker row opens a block, and the next row is its header.
             if (sheet.Rows[i][0]?.ToString()?.Trim() != "€€€€") continue;
-            var header = sheet.Rows[i = i + 1].ItemArray.Select(v => v?.ToString()?.Trim() ?? "").ToArray();
+            var header = sheet.Rows[++i].ItemArray.Select(v => v?.ToString()?.Trim() ?? "").ToArray();
             int Find(params string[] names)
             {
                 // A header name that is missing or repeated gives -1.
                 var matches = Enumerable.Range(0, header.Length).Where(i => names.Contains(header[i])).ToArray();
                 return matches.Length == 1 ? matches[0] : -1;
             }
-            var n = Find("_Nr", "_No"); var s = Find("_SFK"); var nm = Find("_Name"); var d = Find("_Beschreibung", "_Description");
+            var idColumn = Find("_Nr", "_No"); var codeColumn = Find("_SFK"); var nameColumn = Find("_Name"); var descriptionColumn = Find("_Beschreibung", "_Description");
             // The name column is optional, and Value returns "" for it.
-            if (n < 0 || s < 0 || d < 0) return Array.Empty<SafetyFunction>();
+            if (idColumn < 0 || codeColumn < 0 || descriptionColumn < 0) return Array.Empty<SafetyFunction>();
             i++;
             for (; i < sheet.Rows.Count; i++)
             {
                 var values = sheet.Rows[i];
                 if (values[0]?.ToString()?.Trim() == "€€€€") break;
                 string Value(int column) => column >= 0 ? values[column]?.ToString()?.Trim() ?? "" : "";
-                var id = Value(n);
+                var id = Value(idColumn);
                 // Rows whose number is not SF followed by digits are skipped.
                 if (System.Text.RegularExpressions.Regex.IsMatch(id, @"^SF\d+$",
                         System.Text.RegularExpressions.RegexOptions.CultureInvariant))
-                    result.Add(new SafetyFunction(id, Value(s), Value(nm), Value(d), false));
+                    result.Add(new SafetyFunction(id, Value(codeColumn), Value(nameColumn), Value(descriptionColumn), false));
             }
             // Only the first marker block is read.
             break;
         }
         // Repeated ids are kept but flagged Ambiguous, so callers can tell them apart.
-        var duplicates = result.GroupBy(f => f.Id, System.StringComparer.Ordinal).Where(g => g.Count() > 1)
-            .Select(g => g.Key).ToHashSet(System.StringComparer.Ordinal);
+        var duplicates = result.GroupBy(f => f.Id, StringComparer.Ordinal).Where(g => g.Count() > 1)
+            .Select(g => g.Key).ToHashSet(StringComparer.Ordinal);
         return result.Select(f => f with { Ambiguous = duplicates.Contains(f.Id) }).ToArray();
     }
 
@@ -107,25 +107,25 @@ internal sealed class ProjectSafetyContext
             throw new InvalidOperationException("SF source expression count differs.");
         for (var expressionIndex = 0; expressionIndex < split.Length; expressionIndex++)
         {
-            var plainsb = new System.Text.StringBuilder();
+            var plain = new System.Text.StringBuilder();
             var regions = new List<SafetyRegion>();
             var cursor = 0;
             foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(
                          split[expressionIndex], System.Text.RegularExpressions.Regex.Escape(prefix) + @"\d+"))
             {
-                plainsb.Append(split[expressionIndex], cursor, match.Index - cursor);
+                plain.Append(split[expressionIndex], cursor, match.Index - cursor);
                 var token = tokens[match.Value];
-                var start = plainsb.Length;
-                plainsb.Append(token.Text);
+                var start = plain.Length;
+                plain.Append(token.Text);
                 // Offsets refer to the restored plain text, so they index the original expression
                 // directly.
                 regions.Add(new SafetyRegion(new SourceRange(start, token.Text.Length), token.SharedIds));
                 cursor = match.Index + match.Length;
             }
-            plainsb.Append(split[expressionIndex], cursor, split[expressionIndex].Length - cursor);
+            plain.Append(split[expressionIndex], cursor, split[expressionIndex].Length - cursor);
             // Restoring the placeholders must reproduce the original exactly, otherwise the
             // regions would point at the wrong characters.
-            if (plainsb.ToString() != original[expressionIndex])
+            if (plain.ToString() != original[expressionIndex])
                 throw new InvalidOperationException("SF source text differs from generated ST.");
             // Dictionary.Add throws if two expressions have identical text.
             expressions.Add(original[expressionIndex], regions.AsReadOnly());

@@ -8,10 +8,10 @@ using LogicParser.Models;
 
 namespace Code_Visualisierer.Simulation;
 
-/// <summary>Diagram side table keyed by current non-immutable AST nodes; simplified nodes union source syntax ids.</summary>
+/// <summary>Maps each drawn node of a diagram to its safety functions; a simplified node takes those of its source nodes.</summary>
 internal static class SafetyDrawing
 {
-    /// <summary>Internal attached store avoids permanently coupling closed LogicParser nodes.</summary>
+    /// <summary>The map is kept on the diagram canvas, not on the parser's nodes.</summary>
     private static readonly DependencyProperty MapProperty =
         DependencyProperty.RegisterAttached("SafetyMembership", typeof(Dictionary<LogicNodeBase, IReadOnlySet<string>>), typeof(SafetyDrawing));
 

@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace Code_Visualisierer.Simulation
 {
     /// <summary>Einzelne sicherheitsgerichtete Funktion für die manuelle Simulation</summary>
-    /// <param name="Ambiguous">true, wenn der Katalog mehrere mögliche Pack-IDs führt.</param>
+    /// <param name="Ambiguous">true, wenn die Nummer im Katalog mehrfach vorkommt.</param>
     internal sealed record SafetyFunction(
         string Id,
         string Code,

@@ -9,7 +9,7 @@ public sealed record SimulatorTrace(
     LogicNodeBase? InvertedNode = null,
     double? InputSwitchX = null);
 
-/// <summary>Attaches immutable simulator provenance to newly created diagram visuals.</summary>
+/// <summary>Tags diagram visuals with the node and kind by which the simulator colours them.</summary>
 public static class SimulationDrawing
 {
     private static readonly DependencyProperty TraceProperty =

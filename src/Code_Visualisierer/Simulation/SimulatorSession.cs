@@ -15,7 +15,7 @@ public sealed class SimulatorSession
     {
         SharedInputs = sharedInputs;
         Expressions = expressions.ToArray();
-        Circuits = Expressions.Select((expression, index) => { var (tokens, root) = new Parser().Parse(expression); return new SimulatorCircuit(index, tokens, root); }).ToArray();
+        Circuits = Expressions.Select((expression, index) => { var (outputName, root) = new Parser().Parse(expression); return new SimulatorCircuit(index, outputName, root); }).ToArray();
         _values = new();
         // Every input starts true. TryAdd collapses repeated names within a scope.
         foreach (var circuit in Circuits)

@@ -110,7 +110,7 @@ internal sealed class SimulatorViewBinding
 
     private static bool Switchable(LogicNodeBase node)
     {
-        return node is IOperandNode && node is not Helpers.BooleanConstantNode;
+        return node is IOperandNode && node is not BooleanConstantNode;
     }
 
     public void Toggle(int circuit, string name)
@@ -160,9 +160,9 @@ internal sealed class SimulatorViewBinding
             {
                 double opacity = visual.Opacity;
                 _restore.Add(() => visual.Opacity = opacity);
-                var originalStroke = (visual as System.Windows.Shapes.Shape)?.Stroke;
-                var originalShape = visual as System.Windows.Shapes.Shape;
-                if (originalShape != null) _restore.Add(() => ThemeManager.RestoreBrush(originalShape, System.Windows.Shapes.Shape.StrokeProperty, originalStroke));
+                var originalStroke = (visual as Shape)?.Stroke;
+                var originalShape = visual as Shape;
+                if (originalShape != null) _restore.Add(() => ThemeManager.RestoreBrush(originalShape, Shape.StrokeProperty, originalStroke));
                 if (visual is Border secondaryBorder)
                 {
                     var originalBorder = secondaryBorder.BorderBrush;
@@ -172,7 +172,7 @@ internal sealed class SimulatorViewBinding
                     {
                         ThemeManager.RestoreBrush(secondaryBorder, Border.BorderBrushProperty, originalBorder);
                         ThemeManager.RestoreBrush(secondaryBorder, Border.BackgroundProperty, originalBackground);
-                        if (secondaryBorder.Child is TextBlock in0) ThemeManager.RestoreBrush(in0, TextBlock.ForegroundProperty, originalInk);
+                        if (secondaryBorder.Child is TextBlock childText) ThemeManager.RestoreBrush(childText, TextBlock.ForegroundProperty, originalInk);
                     }
                     _restore.Add(RestoreBorder);
                     // This reset is registered before the dimming step, so each refresh starts
@@ -189,11 +189,11 @@ internal sealed class SimulatorViewBinding
                     if (related)
                     {
                         if (visual is Rectangle rectangle)
-                            ThemeManager.RestoreBrush(rectangle, System.Windows.Shapes.Shape.StrokeProperty, originalStroke as Brush);
+                            ThemeManager.RestoreBrush(rectangle, Shape.StrokeProperty, originalStroke);
                     }
                     else
                     {
-                        if (visual is System.Windows.Shapes.Shape shape)
+                        if (visual is Shape shape)
                         {
                             shape.Stroke = ThemeManager.Brush("Muted");
                             if (shape is Rectangle) shape.Fill = ThemeManager.Brush("Control");
@@ -211,8 +211,8 @@ internal sealed class SimulatorViewBinding
                             border.BorderBrush = ThemeManager.Brush("Muted");
                             if (border.Background != null)
                                 border.Background = ThemeManager.Brush("Control");
-                            if (border.Child is TextBlock text0)
-                                text0.Foreground = ThemeManager.Brush("Muted");
+                            if (border.Child is TextBlock childText)
+                                childText.Foreground = ThemeManager.Brush("Muted");
                         }
                     }
                 });
@@ -224,10 +224,10 @@ internal sealed class SimulatorViewBinding
                 if (SimulationDrawing.Get(visual) is not { } trace) continue;
                 if (visual is Line wire)
                 {
-                    var (fill, thickness, dash, start, end) = (wire.Stroke, wire.StrokeThickness, wire.StrokeDashArray, wire.StrokeStartLineCap, wire.StrokeEndLineCap);
+                    var (stroke, thickness, dash, start, end) = (wire.Stroke, wire.StrokeThickness, wire.StrokeDashArray, wire.StrokeStartLineCap, wire.StrokeEndLineCap);
                     _restore.Add(() =>
                     {
-                        ThemeManager.RestoreBrush(wire, Shape.StrokeProperty, fill);
+                        ThemeManager.RestoreBrush(wire, Shape.StrokeProperty, stroke);
                         wire.StrokeThickness = thickness;
                         wire.StrokeDashArray = dash;
                         wire.StrokeStartLineCap = start;
