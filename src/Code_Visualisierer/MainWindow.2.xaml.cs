@@ -111,7 +111,7 @@ namespace Code_Visualisierer
                     sheetName,
                     BetriebsartCheckBox.IsChecked == true,
                     GruppierungMitBetriebsartCheckBox.IsChecked == true,
-                    GruppierungMitPriooCheckBox.IsChecked == true
+                    GruppierungMitPrioCheckBox.IsChecked == true
                 );
 
                 OutputListBox.ItemsSource = booleanExpressions;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Linq;
 using Microsoft.Win32;
+using Parser_Zeichner.Helpers;
 using Parser_Zeichner.Logging;
 using System.Diagnostics;
 using System.IO;
@@ -59,8 +60,8 @@ namespace Code_Visualisierer
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            string current = Helpers.LanguageHelper.ActiveLanguageCode; // aktuell geladener Code
-                                                                        // Item anhand Tag-Prefix wählen (z. B. de → “de”,  en → “en-GB”)
+            string current = LanguageHelper.ActiveLanguageCode; // aktuell geladener Code
+            // Item anhand Tag-Prefix wählen (z. B. de → “de”,  en → “en-GB”)
             foreach (ComboBoxItem item in LangComboBox.Items)
             {
                 if ((item.Tag as string)?.ToLower() == current)
@@ -106,7 +107,7 @@ namespace Code_Visualisierer
             }
             // The workbook must contain a sheet with exactly this name, or processing fails and
             // the error is shown below.
-            var sheetName = "B4 Matrix C+E";
+            var sheetName = MatrixCharacteristics.SheetName;
             try
             {
                 // IsChecked is a nullable bool, so an indeterminate checkbox counts as false here.
@@ -115,7 +116,7 @@ namespace Code_Visualisierer
                                                             sheetName,
                                                             BetriebsartCheckBox.IsChecked == true,
                                                             GruppierungMitBetriebsartCheckBox.IsChecked == true,
-                                                            GruppierungMitPriooCheckBox.IsChecked == true);
+                                                            GruppierungMitPrioCheckBox.IsChecked == true);
 
                 // Ergebnisse in der ListBox anzeigen
                 OutputListBox.ItemsSource = logicExpressions;
@@ -133,7 +134,7 @@ namespace Code_Visualisierer
             if (LangComboBox.SelectedItem is LanguageItem li)
             {
                 // Falls back to German when the Tag is null.
-                Helpers.LanguageHelper.ApplyCulture(li.Tag ?? "de");
+                LanguageHelper.ApplyCulture(li.Tag ?? "de");
                 UpdateUIText();
             }
         }
@@ -227,7 +228,7 @@ namespace Code_Visualisierer
                 }
                 if (expressions.Count == 0)
                 {
-                    MessageBox.Show(this, Helpers.LanguageHelper.GetStringFromTranslation("DrawSelection_NoSelecting_Message"),
+                    MessageBox.Show(this, LanguageHelper.GetStringFromTranslation("DrawSelection_NoSelecting_Message"),
                                     "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
@@ -259,7 +260,7 @@ namespace Code_Visualisierer
 
                 if (expressions.Count == 0)
                 {
-                    MessageBox.Show(this, Helpers.LanguageHelper.GetStringFromTranslation("DrawAll_NoSelecting_Message"),
+                    MessageBox.Show(this, LanguageHelper.GetStringFromTranslation("DrawAll_NoSelecting_Message"),
                                     "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
@@ -314,7 +315,7 @@ namespace Code_Visualisierer
             try
             {
                 // Holt den Dateipfad
-                string logFilePath = Parser_Zeichner.Logging.Logger.Instance.LogFilePath;
+                string logFilePath = Logger.Instance.LogFilePath;
 
                 // File.Exists is also false for an empty or invalid path, so those cases end up in
                 // this message as well.

@@ -17,8 +17,8 @@ namespace Code_Visualisierer
 {
     public partial class PopupWindow : Window
     {
-        private System.Windows.Point _origin;
-        private System.Windows.Point _start;
+        private Point _origin;
+        private Point _start;
         private bool _reflowingText;
 
         private readonly ScaleTransform _scaleTransform = new();
@@ -85,14 +85,14 @@ namespace Code_Visualisierer
 
 
         /// <summary>Searches for the smallest window that fits the diagram and toolbar.</summary>
-        internal System.Windows.Size CalculateInitialSize(System.Windows.Size workArea,
-            System.Windows.Size chrome)
+        internal Size CalculateInitialSize(Size workArea,
+            Size chrome)
         {
             UpdateZoomExtent();
             // The natural width is scaled by the current zoom and stays fixed across the passes
             // below; only the height changes as text reflows. The 16 adds a margin on each axis.
             var diagramWidth = GateController.GetNaturalDiagramWidth(DiagramCanvas) * ZoomSlider.Value;
-            var contentSize = new System.Windows.Size(diagramWidth + 16,
+            var contentSize = new Size(diagramWidth + 16,
                 DiagramViewport.Height + 16);
             var size = DiagramWindowSizing.Calculate(workArea, contentSize, chrome, 0,
                 SystemParameters.VerticalScrollBarWidth, SystemParameters.HorizontalScrollBarHeight);
@@ -106,11 +106,11 @@ namespace Code_Visualisierer
                 // able to calculate the matching canvas height in the same pass.
                 UpdateToolbarLayout(Math.Max(1, size.Width - chrome.Width
                                                          - ToolbarPanel.Margin.Left - ToolbarPanel.Margin.Right));
-                ToolbarPanel.Measure(new System.Windows.Size(Math.Max(1, size.Width - chrome.Width),
+                ToolbarPanel.Measure(new Size(Math.Max(1, size.Width - chrome.Width),
                     double.PositiveInfinity));
                 // The legend row below the diagram takes height like the toolbar; even an empty
                 // legend shows its column headers.
-                LegendListView.Measure(new System.Windows.Size(Math.Max(1, size.Width - chrome.Width),
+                LegendListView.Measure(new Size(Math.Max(1, size.Width - chrome.Width),
                     double.PositiveInfinity));
                 var barsHeight = ToolbarPanel.DesiredSize.Height + LegendListView.DesiredSize.Height;
                 var viewportWidth = Math.Max(1, size.Width - chrome.Width);
@@ -125,7 +125,7 @@ namespace Code_Visualisierer
                 // leaves 400 for text.
                 GateController.ReflowExpressionText(DiagramCanvas, viewportWidth / ZoomSlider.Value);
                 UpdateZoomExtent();
-                contentSize = new System.Windows.Size(diagramWidth + 16,
+                contentSize = new Size(diagramWidth + 16,
                     DiagramViewport.Height + 16);
                 size = DiagramWindowSizing.Calculate(workArea, contentSize, chrome,
                     barsHeight, SystemParameters.VerticalScrollBarWidth,
@@ -137,7 +137,7 @@ namespace Code_Visualisierer
             var maxHeight = Math.Max(1, Math.Min(900, workArea.Height * 0.9));
             // The cap is 1600 by 900 or 90% of the work area, whichever is smaller, but never
             // below 1. Sizes are rounded up to whole units.
-            return new System.Windows.Size(Math.Min(maxWidth, Math.Ceiling(size.Width)),
+            return new Size(Math.Min(maxWidth, Math.Ceiling(size.Width)),
                 Math.Min(maxHeight, Math.Ceiling(size.Height)));
         }
 
@@ -174,11 +174,8 @@ namespace Code_Visualisierer
             // A RenderTransform does not affect layout, so the viewport canvas is sized to the
             // scaled extent for the scroll viewer to scroll. For example, a 1000-wide canvas at
             // zoom 1.5 needs 1500.
-            var scaledWidth = DiagramCanvas.Width * ZoomSlider.Value;
-            var scaledHeight = DiagramCanvas.Height * ZoomSlider.Value;
-
-            DiagramViewport.Width = scaledWidth;
-            DiagramViewport.Height = scaledHeight;
+            DiagramViewport.Width = DiagramCanvas.Width * ZoomSlider.Value;
+            DiagramViewport.Height = DiagramCanvas.Height * ZoomSlider.Value;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -194,7 +191,7 @@ namespace Code_Visualisierer
                 outputsRight ? "DiagramAlignmentRight" : "DiagramAlignmentLeft");
             AlignmentButton.ToolTip = LanguageHelper.GetStringFromTranslation(
                 outputsRight ? "DiagramAlignmentRightHint" : "DiagramAlignmentLeftHint");
-            System.Windows.Automation.AutomationProperties.SetName(AlignmentButton,
+            AutomationProperties.SetName(AlignmentButton,
                 (string)AlignmentButton.Content);
         }
 
@@ -202,8 +199,8 @@ namespace Code_Visualisierer
         private void UpdateToolbarLayout(double width)
         {
             // Measured with unlimited space to get each group's natural single-row width.
-            ToolbarCommands.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
-            ViewButtons.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
+            ToolbarCommands.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            ViewButtons.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             // When both groups do not fit side by side, the view buttons span the
             // full width on top and the commands move to the row below.
             var wrap = width < ToolbarCommands.DesiredSize.Width + ViewButtons.DesiredSize.Width;
@@ -212,7 +209,7 @@ namespace Code_Visualisierer
             // When wrapped, the view buttons are capped to the row width, so their WrapPanel
             // breaks lines instead of clipping.
             ViewButtons.MaxWidth = wrap ? Math.Max(1, width - ViewButtons.Margin.Left) : double.PositiveInfinity;
-            ViewButtons.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            ViewButtons.HorizontalAlignment = HorizontalAlignment.Right;
             Grid.SetRow(ToolbarCommands, wrap ? 1 : 0);
             Grid.SetColumnSpan(ToolbarCommands, wrap ? 2 : 1);
             ToolbarCommands.Margin = wrap ? new Thickness(0, 6, 0, 0) : new Thickness(0);
@@ -250,7 +247,7 @@ namespace Code_Visualisierer
                 simplified ? "DiagramSimplificationOn" : "DiagramSimplificationOriginal");
             SimplificationButton.ToolTip = LanguageHelper.GetStringFromTranslation(
                 simplified ? "DiagramSimplificationOnHint" : "DiagramSimplificationOriginalHint");
-            System.Windows.Automation.AutomationProperties.SetName(SimplificationButton,
+            AutomationProperties.SetName(SimplificationButton,
                 (string)SimplificationButton.Content);
         }
 
@@ -300,28 +297,27 @@ namespace Code_Visualisierer
             // delta.
             if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
             {
-                var sliderDirection = e.Delta > 0 ? 0.1 : -0.1;
-                ZoomSlider.Value += sliderDirection;
+                ZoomSlider.Value += e.Delta > 0 ? 0.1 : -0.1;
                 // Handled, so the scroll viewer does not scroll the view as well.
                 e.Handled = true;
             }
         }
 
-        private void DiagramCanvas_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void DiagramCanvas_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Positions are taken relative to the window, not the canvas. The canvas itself moves
             // with the translation and would shift the reference point while dragging.
             _start = e.GetPosition(this);
-            _origin = new System.Windows.Point(_translateTransform.X, _translateTransform.Y);
+            _origin = new Point(_translateTransform.X, _translateTransform.Y);
             DiagramCanvas.CaptureMouse();
         }
 
-        private void DiagramCanvas_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void DiagramCanvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             DiagramCanvas.ReleaseMouseCapture();
         }
 
-        private void DiagramCanvas_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void DiagramCanvas_MouseMove(object sender, MouseEventArgs e)
         {
             if (DiagramCanvas.IsMouseCaptured)
             {
@@ -336,8 +332,7 @@ namespace Code_Visualisierer
         {
             // LabelDrawer adds an item on every shortened draw, so a label drawn twice is listed
             // once, by its (ShortLabel, FullLabel) pair.
-            var distinct = legendItems.DistinctBy(item => (item.ShortLabel, item.FullLabel)).ToList();
-            LegendListView.ItemsSource = distinct;
+            LegendListView.ItemsSource = legendItems.DistinctBy(item => (item.ShortLabel, item.FullLabel)).ToList();
         }
 
         private void SaveDiagram_Click(object sender, RoutedEventArgs e)
@@ -369,8 +364,8 @@ namespace Code_Visualisierer
                 return;
             }
 
-            int pixelWidth = (int)Math.Ceiling((w * 96.0) / 96.0);
-            int pixelHeight = (int)Math.Ceiling((h * 96.0) / 96.0);
+            int pixelWidth = (int)Math.Ceiling(w);
+            int pixelHeight = (int)Math.Ceiling(h);
 
             // At 96 DPI, one pixel equals one device-independent unit.
             var rtb = new RenderTargetBitmap(pixelWidth, pixelHeight, 96, 96, PixelFormats.Pbgra32);
@@ -379,8 +374,8 @@ namespace Code_Visualisierer
             using (var dc = dv.RenderOpen())
             {
                 // The white rectangle is drawn first so the PNG gets an opaque background.
-                dc.DrawRectangle(Brushes.White, null, new System.Windows.Rect(0, 0, w, h));
-                dc.DrawRectangle(new VisualBrush(DiagramCanvas), null, new System.Windows.Rect(0, 0, w, h));
+                dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, w, h));
+                dc.DrawRectangle(new VisualBrush(DiagramCanvas), null, new Rect(0, 0, w, h));
             }
             rtb.Render(dv);
 

@@ -53,11 +53,11 @@ namespace Code_Visualisierer
         private List<string> GetSelectedExpressions()
         {
             var list = new List<string>();
-            foreach (var select in ExpressionsListBox.SelectedItems)
+            foreach (var item in ExpressionsListBox.SelectedItems)
             {
-                if (select != null)
+                if (item != null)
                 {
-                    list.Add(select.ToString()!);
+                    list.Add(item.ToString()!);
                 }
 
             }

@@ -52,8 +52,8 @@ namespace Code_Visualisierer.Controllers
             DataTable causeAndEffectTable = dataSet.Tables[sheetName]
                 ?? throw new InvalidOperationException($"Worksheet '{sheetName}' not found.");
 
-            HeaderInfo headerNames = dataExtractor.FindRelevantHeaders(causeAndEffectTable);
-            List<DataModel> dataModels = dataExtractor.ExtractData(causeAndEffectTable, headerNames);
+            HeaderInfo headerInfo = dataExtractor.FindRelevantHeaders(causeAndEffectTable);
+            List<DataModel> dataModels = dataExtractor.ExtractData(causeAndEffectTable, headerInfo);
 
             StringBuilder booleanExpressions = new StringBuilder();
 
@@ -62,18 +62,16 @@ namespace Code_Visualisierer.Controllers
                 useOperatingModePriority, usePriorityNumber);
 
             // Split the result into individual expressions
-            string[] linesPrüfung = booleanExpressions.ToString().Split([Environment.NewLine], StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = booleanExpressions.ToString().Split([Environment.NewLine], StringSplitOptions.RemoveEmptyEntries);
 
             // Built from the same split lines that are returned, after all earlier steps
             // succeeded. With RemoveEmptyEntries, blank lines are dropped, and empty output gives
             // an empty list.
             SafetyContext = ProjectSafetyContext.Build(dataSet, dataModels, booleanExpressionBuilder, includeOperatingModeName,
-                useOperatingModePriority, usePriorityNumber, linesPrüfung);
+                useOperatingModePriority, usePriorityNumber, lines);
 
             // Copy the expressions into a list
-            List<string> uniqueExpressions = [.. linesPrüfung];
-
-            return uniqueExpressions;
+            return [.. lines];
         }
     }
 }

@@ -85,9 +85,9 @@ namespace Code_Visualisierer.Helpers
                 CultureInfo culture = new CultureInfo(langCode);
                 // Fallback lookup returns the neutral text for unknown cultures, so this is only a
                 // rough check.
-                var resourceSet = resourceManager.GetString("OpenProjectBtn", culture);
+                var text = resourceManager.GetString("OpenProjectBtn", culture);
 
-                return !string.IsNullOrWhiteSpace(resourceSet);
+                return !string.IsNullOrWhiteSpace(text);
             }
             catch
             {
@@ -114,17 +114,15 @@ namespace Code_Visualisierer.Helpers
         public static string GetStringFromTranslation(string key)
         {
             // Verwende die ResourceManager-Instanz, um auf die Übersetzung zuzugreifen
-            var resourceManager = new System.Resources.ResourceManager(
+            var resourceManager = new ResourceManager(
             "Code_Visualisierer.Resources.Strings", // Der Name des Resource-Pakets
-            System.Reflection.Assembly.GetExecutingAssembly());
+            Assembly.GetExecutingAssembly());
 
             // Abrufen der Übersetzung basierend auf der aktuellen Kultur
-            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var culture = Thread.CurrentThread.CurrentCulture;
             // Looks up by CurrentCulture, not CurrentUICulture; ApplyCulture and
             // ApplyLanguageFromRegistry keep both equal. Returns null for unknown keys.
-            var translatedString = resourceManager.GetString(key, culture);
-
-            return translatedString;
+            return resourceManager.GetString(key, culture);
         }
     }
 }

@@ -44,18 +44,17 @@ namespace Code_Visualisierer.Zeichner_Modul.GateBase
         // Draws the gate rectangle and its symbol on the canvas
         protected internal void Draw()
         {
-            double gateHeight = this.GateHeight;
 
             DrawGateRectangle();
             // The symbol is centred vertically with Height, so SetGateHeight must run before Draw.
-            var LabelDrawer = new LabelDrawer(Canvas, Config)
+            var gateLabelDrawer = new LabelDrawer(Canvas, Config)
             {
                 X = X,
                 Y = Y,
                 Label = GetGateSymbolFromConfig(),
-                Height = gateHeight
+                Height = GateHeight
             };
-            LabelDrawer.DrawGateSymbol(GetGateSymbolFromConfig());
+            gateLabelDrawer.DrawGateSymbol(GetGateSymbolFromConfig());
         }
 
         // Draw rectangle gate with optional negation circle and label
@@ -112,13 +111,13 @@ namespace Code_Visualisierer.Zeichner_Modul.GateBase
                 lineDrawer.DrawInputLine();
 
                 // draw input label at same Y position as line
-                var LabelDrawer = new LabelDrawer(Canvas, Config)
+                var inputLabelDrawer = new LabelDrawer(Canvas, Config)
                 {
                     X = X - Config.Lines.InputLineOffset,
                     Y = inputYPositions[i],
                     Label = InputLabels[i]
                 };
-                LabelDrawer.DrawInputLabel();
+                inputLabelDrawer.DrawInputLabel();
             }
         }
 
