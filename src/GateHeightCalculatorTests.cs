@@ -68,20 +68,20 @@ public class GateHeightCalculatorTests
         // Arrange
         var config = CreateDefaultConfig(50);
         var rootNode = new AndNode(1);
-        var leftNode = new OperandNode(1, "A");
-        var rightNode1 = new OperandNode(2, "B");
-        var rightNode2 = new OperandNode(2, "C");
-        var rightNode3 = new AndNode(2);
-        rightNode3.AddChild(rightNode1);
-        rightNode3.AddChild(rightNode2);
-        rootNode.AddChild(rightNode3);
-        rootNode.AddChild(leftNode);
+        var operandA = new OperandNode(1, "A");
+        var operandB = new OperandNode(2, "B");
+        var operandC = new OperandNode(2, "C");
+        var innerAnd = new AndNode(2);
+        innerAnd.AddChild(operandB);
+        innerAnd.AddChild(operandC);
+        rootNode.AddChild(innerAnd);
+        rootNode.AddChild(operandA);
 
         // Act
-        double expectedValue = GateHeightCalculator.CalculateGateHeight(rootNode, config);
+        double result = GateHeightCalculator.CalculateGateHeight(rootNode, config);
 
         // Assert
-        Assert.AreEqual(expectedValue, 150);
+        Assert.AreEqual(150, result);
     }
 
     /// <summary>
