@@ -112,7 +112,7 @@ public class LogicDrawer
             Y = Y
         };
 
-        childGatesHandler.ChildGatesDrawer(node, gate, gateHeight);
+        childGatesHandler.DrawChildGates(node, gate, gateHeight);
 
     }
 }
